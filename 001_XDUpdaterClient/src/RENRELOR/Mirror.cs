@@ -1,0 +1,9 @@
+namespace RENRELOR
+{
+    public class Mirror
+    {
+        public string CountryCode { get; set; }
+
+        public string Url { get; set; }
+    }
+}
