@@ -9,7 +9,7 @@ namespace XDUpdaterClient
 {
     public static class XDUpdaterAPI
     {
-        private const string BASE_URL = "https://service.example/api";
+        private static readonly string BASE_URL = Environment.GetEnvironmentVariable("XDUPDATER_API_URL") ?? "https://service.example/api";
         private static HttpClient client = new HttpClient();
 
         public static async Task<List<Download>> GetFileList(int app, int localVersion, int serverversion)

@@ -6,9 +6,9 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
-using XDPeople.Entities;
-using XDPeople.Data;
-using XDPeople.Framework;
+using RalnoRa.Entities;
+using RalnoRa.Data;
+using RalnoRa.Framework;
 using PelnoRel.Models;
 
 namespace PelnoRel.Controllers
@@ -97,7 +97,7 @@ namespace PelnoRel.Controllers
             result = await Task.Run(() =>
             {
                 var itemStock = itemStockProvider.Get(keyId, warehouseId);
-                return new SimpleItemStock(itemStock);
+                return itemStock == null ? null : new SimpleItemStock(itemStock);
             });
 
             if (result != null)

@@ -5,9 +5,9 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
-using XDPeople.Entities;
-using XDPeople.Data;
-using XDPeople.Framework;
+using RalnoRa.Entities;
+using RalnoRa.Data;
+using RalnoRa.Framework;
 
 namespace PelnoRel.Controllers
 {

@@ -25,17 +25,17 @@ namespace PelnoRel.Controllers
             // request or a data provider.
             var info = new LicenceInfo();
 
-            info.Address = XDPeople.Utils.XDLicence.ClientAddress;
-            info.City = XDPeople.Utils.XDLicence.ClientCity;
-            info.ComercialName = XDPeople.Utils.XDLicence.ClientComercialName;
-            info.Country = XDPeople.Utils.XDLicence.ClientCountry;
-            info.EmailAddress = XDPeople.Utils.XDLicence.ClientEmail;
-            info.FiscalName = XDPeople.Utils.XDLicence.ClientFiscalName;
-            info.Number = XDPeople.Utils.XDLicence.Number;
-            info.PhoneNumber = XDPeople.Utils.XDLicence.ClientPhoneNumber;
-            info.PostalCode = XDPeople.Utils.XDLicence.ClientPostalCode;
-            info.State = XDPeople.Utils.XDLicence.ClientState;
-            info.VatNumber = XDPeople.Utils.XDLicence.ClientVat;
+            info.Address = RalnoRa.Utils.XDLicence.ClientAddress;
+            info.City = RalnoRa.Utils.XDLicence.ClientCity;
+            info.ComercialName = RalnoRa.Utils.XDLicence.ClientComercialName;
+            info.Country = RalnoRa.Utils.XDLicence.ClientCountry;
+            info.EmailAddress = RalnoRa.Utils.XDLicence.ClientEmail;
+            info.FiscalName = RalnoRa.Utils.XDLicence.ClientFiscalName;
+            info.Number = RalnoRa.Utils.XDLicence.Number;
+            info.PhoneNumber = RalnoRa.Utils.XDLicence.ClientPhoneNumber;
+            info.PostalCode = RalnoRa.Utils.XDLicence.ClientPostalCode;
+            info.State = RalnoRa.Utils.XDLicence.ClientState;
+            info.VatNumber = RalnoRa.Utils.XDLicence.ClientVat;
 
             return Ok(info);
         }

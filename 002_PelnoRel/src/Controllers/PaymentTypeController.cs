@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
-using XDPeople.Data;
-using XDPeople.Entities;
+using RalnoRa.Data;
+using RalnoRa.Entities;
 
 namespace PelnoRel.Controllers
 {

@@ -1,0 +1,11 @@
+using RalnoRa.Entities;
+
+namespace RalnoRa.Data
+{
+    public class PaymentTypeProvider : SimpleObjectProvider<PaymentTypeBE>
+    {
+        public PaymentTypeProvider() : base(type => type.Id)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalnoRa.Entities
+{
+    public class DigitalArchiveDirectory
+    {
+        public string Key { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalnoRa.Entities
+{
+    public class InterventionStatus
+    {
+        public string Status { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalnoRa.Entities
+{
+    public class InterventionType
+    {
+        public string Description { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalnoRa.Entities
+{
+    public class XConfigBE
+    {
+        public OtherConfigurations OtherConfigurations { get; set; } = new OtherConfigurations();
+    }
+}
