@@ -1,10 +1,11 @@
 // Stand-in for two outside services that can't be had here, on http://127.0.0.1:5080 by default:
 // - the update service that 001_XDUpdaterClient asks (/api/...): it serves the files of the folder in the
-//   setting Updates, laid out as <app>/<version>/<file path>, from its own address and from one mirror
-//   address for each country code in the setting Mirrors;
+//   setting Updates, laid out as <app>/<version>/<file path>, with the SHA-256 of each as its checksum, from
+//   its own address and from one mirror address for each country code in the setting Mirrors;
 // - the B2B service that PelnoRel's XDB2BHttpClient signs in to: tokens for the accounts in the setting
 //   Accounts, and the shared configs of shared-configs.json.
 using System.Collections.Concurrent;
+using System.Security.Cryptography;
 using System.Text.Json.Nodes;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -44,6 +45,7 @@ server.MapGet("/api/Update", (HttpRequest request, int app, int installedVersion
                 Version = version,
                 App = app,
                 FilePath = path,
+                CheckSum = Convert.ToHexString(SHA256.HashData(File.ReadAllBytes(Path.Combine(folder, path)))),
                 Mirrors = mirrors.Select(country => new { CountryCode = country, Url = $"{self}/mirrors/{country}/{app}/{version}/{path}" })
             });
     }).ToList();

@@ -34,6 +34,14 @@ namespace System.ServiceProcess
             File.AppendAllLines(statusFile, new[] { ServiceControllerStatus.Running.ToString() });
         }
 
+        public void WaitForStatus(ServiceControllerStatus desiredStatus)
+        {
+            for (Refresh(); Status != desiredStatus; Refresh())
+            {
+                Threading.Thread.Sleep(250);
+            }
+        }
+
         public void Refresh()
         {
             string last = File.Exists(statusFile) ? File.ReadLines(statusFile).LastOrDefault() : null;

@@ -74,6 +74,27 @@ namespace BackEnd.Tests
             Assert.Equal("main 3 Notes.txt", File.ReadAllText(Path.Combine(folder, "Notes.txt")));
         }
 
+        [Fact]
+        public void AppliesDeletionsInVersionOrderAndRefusesFailedOrAlteredFiles()
+        {
+            string folder = EmptyFolder();
+            File.WriteAllText(Path.Combine(folder, "Notes.txt"), "installed");
+            File.WriteAllText(Path.Combine(folder, "missing.txt"), "kept");
+            File.WriteAllText(Path.Combine(folder, "old.txt"), "old");
+            Directory.CreateDirectory(Path.Combine(folder, "olddir"));
+            File.WriteAllText(Path.Combine(folder, "olddir", "a.txt"), "a");
+
+            string output = RunUpdater(folder, "/App=1", "/LocalVersion=3", "/ServerVersion=5");
+
+            Assert.Equal("installed", File.ReadAllText(Path.Combine(folder, "Notes.txt")));
+            Assert.Equal("kept", File.ReadAllText(Path.Combine(folder, "missing.txt")));
+            Assert.DoesNotContain("100%", output.Split('\n').Single(line => line.StartsWith("Downloading missing.txt")));
+            Assert.False(File.Exists(Path.Combine(folder, "old.txt")));
+            Assert.Equal(new[] { "new.txt" }, Directory.GetFiles(Path.Combine(folder, "olddir")).Select(Path.GetFileName));
+            Assert.True(Directory.Exists(Path.Combine(folder, "newdir")));
+            Assert.EndsWith("Restarting PelnoRel" + Environment.NewLine, output);
+        }
+
         [Theory]
         [InlineData("/App=1")]
         [InlineData("/App=1", "/LocalVersion=3")]

@@ -12,6 +12,7 @@ namespace XDUpdaterClient
             if (serviceController.Status.Equals(ServiceControllerStatus.Running))
             {
                 serviceController.Stop();
+                serviceController.WaitForStatus(ServiceControllerStatus.Stopped);
             }
 
             serviceController.Refresh();

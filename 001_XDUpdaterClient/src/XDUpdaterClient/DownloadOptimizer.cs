@@ -10,7 +10,8 @@ namespace XDUpdaterClient
         {
             downloadList = downloadList.OrderByDescending(download => download.Version)
                 .GroupBy(download => download.FilePath)
-                .Select(download => download.First()).ToList();
+                .Select(download => download.First())
+                .OrderBy(download => download.Version).ToList();
 
             return downloadList;
         }

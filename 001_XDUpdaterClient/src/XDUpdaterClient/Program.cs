@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Threading;
 
 namespace XDUpdaterClient
@@ -15,6 +16,7 @@ namespace XDUpdaterClient
         static int ServerVersion = int.MaxValue;
         static string Mirror = null;
         static int LastPercent = -1;
+        static Exception DownloadError = null;
 
         static object syncObject = new object();
 
@@ -71,6 +73,32 @@ namespace XDUpdaterClient
 
                         foreach (Download download in downloadList)
                         {
+                            if (download.Type == RENRELOR.OperationType.FileDeletion)
+                            {
+                                if (File.Exists(download.FilePath))
+                                {
+                                    File.Delete(download.FilePath);
+                                }
+
+                                continue;
+                            }
+                            else if (download.Type == RENRELOR.OperationType.DirectoryDeletion)
+                            {
+                                if (Directory.Exists(download.FilePath))
+                                {
+                                    Directory.Delete(download.FilePath, true);
+                                }
+
+                                continue;
+                            }
+                            else if (download.Type == RENRELOR.OperationType.DirectoryCreation)
+                            {
+                                Directory.CreateDirectory(download.FilePath);
+                                continue;
+                            }
+
+                            bool replaced = File.Exists(download.FilePath);
+
                             if (File.Exists(download.FilePath))
                             {
                                 if (File.Exists(download.FilePath + ".bak"))
@@ -124,6 +152,19 @@ namespace XDUpdaterClient
 
                                 Monitor.Wait(syncObject);
                             }
+
+                            // A failed download, or a file whose checksum differs from the one given, is refused: the file it replaced comes back.
+                            if (DownloadError != null || !CheckSumMatches(download))
+                            {
+                                Console.WriteLine("Refused {0}: {1}", download.FilePath, DownloadError != null ? DownloadError.Message : "checksum mismatch");
+                                DownloadError = null;
+                                File.Delete(download.FilePath);
+
+                                if (replaced)
+                                {
+                                    File.Move(download.FilePath + ".bak", download.FilePath);
+                                }
+                            }
                         }
 
                         Console.WriteLine("Restarting {0}", ((AppDescriptor)App).ToString());
@@ -158,6 +199,19 @@ namespace XDUpdaterClient
             }
         }
 
+        private static bool CheckSumMatches(Download download)
+        {
+            if (string.IsNullOrEmpty(download.CheckSum))
+            {
+                return true;
+            }
+
+            byte[] data = File.ReadAllBytes(download.FilePath);
+            byte[] hash = download.CheckSum.Length == 32 ? MD5.HashData(data) : download.CheckSum.Length == 40 ? SHA1.HashData(data) : SHA256.HashData(data);
+
+            return Convert.ToHexString(hash).Equals(download.CheckSum, StringComparison.OrdinalIgnoreCase);
+        }
+
         private static void HandleDownloadComplete(object sender, AsyncCompletedEventArgs e)
         {
             lock (e.UserState)
@@ -171,7 +225,8 @@ namespace XDUpdaterClient
                     Console.SetCursorPosition(Console.CursorLeft, Console.CursorTop);
                 }
 
-                Console.Write("{0}%", 100);
+                DownloadError = e.Error;
+                Console.Write(e.Error == null ? "100%" : "failed");
 
                 LastPercent = 100;
 
