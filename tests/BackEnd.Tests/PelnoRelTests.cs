@@ -89,7 +89,7 @@ namespace BackEnd.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, (await SignIn("Rita", "nope")).Status);
             Assert.Equal(HttpStatusCode.Unauthorized, (await SignIn("Nobody", "")).Status);
             Assert.Equal(HttpStatusCode.Unauthorized, (await SignIn("Gone", "")).Status);
-            Assert.Equal(HttpStatusCode.OK, (await SignIn("Admin", "anything")).Status);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await SignIn("Admin", "anything")).Status);
         }
 
         [Fact]
@@ -171,7 +171,7 @@ namespace BackEnd.Tests
         [Fact]
         public async Task UsersHavePhotosAndAreAuthenticatedByNameAndPassword()
         {
-            var user = (await Send(HttpMethod.Post, "/pelnorel/user", new { Name = "Tom", Password = "pw", PictureId = 77, Active = true })).Body;
+            var user = (await Send(HttpMethod.Post, "/pelnorel/user", new { Name = "Tom", Password = "p:w", PictureId = 77, Active = true })).Body;
             var idle = (await Send(HttpMethod.Post, "/pelnorel/user", new { Name = "Idle", PictureId = 78, Active = false })).Body;
             string url = "/pelnorel/user/" + (int)user["Id"];
 
@@ -185,9 +185,10 @@ namespace BackEnd.Tests
             Assert.Equal(Convert.ToBase64String(new byte[] { 1, 2, 3 }), (await Send(HttpMethod.Get, url + "/photo")).Body.Value<string>());
 
             string Auth(string text) => "/pelnorel/user/authentication/" + Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
-            Assert.True((await Send(HttpMethod.Post, Auth("Tom:pw"))).Body.Value<bool>());
+            Assert.True((await Send(HttpMethod.Post, Auth("Tom:p:w"))).Body.Value<bool>());
             Assert.False((await Send(HttpMethod.Post, Auth("Tom:no"))).Body.Value<bool>());
-            Assert.True((await Send(HttpMethod.Post, Auth("Idle:any"))).Body.Value<bool>());
+            Assert.True((await Send(HttpMethod.Post, Auth("Idle:"))).Body.Value<bool>());
+            Assert.False((await Send(HttpMethod.Post, Auth("Idle:any"))).Body.Value<bool>());
             Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Post, Auth("Nobody:pw"))).Status);
 
             Assert.Equal("Thomas", (string)(await Send(HttpMethod.Put, url, new { Id = (int)user["Id"], Name = "Thomas", Active = true })).Body["Name"]);
@@ -221,6 +222,22 @@ namespace BackEnd.Tests
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Delete, "/pelnorel/pricetable/guid/" + syncGuid)).Status);
             Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Delete, "/pelnorel/pricetable/" + id)).Status);
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Delete, "/pelnorel/pricetable/" + (int)other.Body["Id"])).Status);
+        }
+
+        [Theory]
+        [InlineData("item/K-950", "ItemBE", "K-950", "{\"KeyId\":\"K-951\"}")]
+        [InlineData("itemgroup/950", "ItemGroupBE", "950", "{\"Id\":951}")]
+        [InlineData("warehouse/950", "WarehouseBE", "950", "{\"Id\":951}")]
+        [InlineData("user/950", "UserBE", "950", "{\"Id\":951}")]
+        [InlineData("pricetable/950", "PriceTable", "950", "{\"Id\":951}")]
+        [InlineData("pricetable/guid/5a0c3d0e-0000-4000-8000-000000000950", "PriceTable", "952", "{\"Id\":953,\"SyncGuid\":\"5a0c3d0e-0000-4000-8000-000000000950\"}")]
+        public async Task ADeleteThatRemovesNothingIsAnError(string route, string type, string key, string row)
+        {
+            // A row added by hand under a key that is not its own is found, but deleting it by its own key removes nothing.
+            Seed(type, key, JObject.Parse(row));
+
+            Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Delete, "/pelnorel/" + route)).Status);
+            Assert.Single(Store.Read(type, key));
         }
 
         [Fact]
@@ -263,6 +280,8 @@ namespace BackEnd.Tests
 
             open["Concluded"] = true;
             Assert.True((bool)(await Send(HttpMethod.Put, "/pelnorel/intervention/" + open["Guid"], open)).Body["Concluded"]);
+            await Send(HttpMethod.Put, "/pelnorel/intervention/" + done["Guid"], new { UserId = 502, Description = "Checked", Concluded = true, External = true });
+            Assert.Equal("Checked", (string)(await Send(HttpMethod.Get, "/pelnorel/intervention/" + done["Guid"])).Body["Description"]);
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Delete, "/pelnorel/intervention/" + done["Guid"])).Status);
             Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Delete, "/pelnorel/intervention/" + done["Guid"])).Status);
         }
@@ -299,6 +318,9 @@ namespace BackEnd.Tests
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/pelnorel/intervention/file", Upload(guid, "pump.png", "image/png", new byte[] { 9, 8 }))).Status);
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/pelnorel/intervention/file", Upload(guid, "report.txt", "text/plain", Encoding.UTF8.GetBytes("ok")))).Status);
             Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Post, "/pelnorel/intervention/file", Upload(Guid.NewGuid().ToString(), "x.txt", "text/plain", new byte[] { 1 }))).Status);
+            var failed = await Send(HttpMethod.Post, "/pelnorel/intervention/file", Upload("not-a-guid", "x.txt", "text/plain", new byte[] { 1 }));
+            Assert.Equal(HttpStatusCode.InternalServerError, failed.Status);
+            Assert.Equal(JTokenType.String, failed.Body.Type);
 
             var files = (await Send(HttpMethod.Get, "/pelnorel/intervention/" + guid + "/file")).Body;
             Assert.Equal(new[] { "pump.png", "report.txt" }, files.Select(f => (string)f["FileName"]));

@@ -138,6 +138,8 @@ namespace PelnoRel.Controllers
                 return NotFound();
             else if (provider.Delete(data))
                 RalnoRa.Framework.DataOperationsManager.OnDelete(data);
+            else
+                return StatusCode(500, "Database did not delete");
             
             return Ok();
         }

@@ -263,7 +263,7 @@ namespace PelnoRel.Controllers
                 if (documentStream != null)
                     documentStream.Dispose();
 
-                return StatusCode(500, ex);
+                return StatusCode(500, ex.Message);
             }
         }
 
@@ -376,6 +376,7 @@ namespace PelnoRel.Controllers
             if (provider.Get(Guid.Parse(guid)) == null)
                 return NotFound(guid);
 
+            value.Guid = Guid.Parse(guid);
             Intervention result = value;
             try
             {

@@ -257,10 +257,14 @@ namespace PelnoRel.Controllers
                 return NotFound();
             }
 
-            // OnDelete runs only when Delete reports success.
+            // OnDelete runs only when Delete reports success; else the response is 500.
             if (provider.Delete(value))
             {
                 DataOperationsManager.OnDelete(value);
+            }
+            else
+            {
+                return StatusCode(500, "Database did not delete");
             }
 
             return Ok();

@@ -195,10 +195,14 @@ namespace PelnoRel.Controllers
             }
             else
             {
-                // A missing group gives 404, and OnDelete runs only when Delete reports success.
+                // A missing group gives 404, and OnDelete runs only when Delete reports success; else the response is 500.
                 if (provider.Delete(value))
                 {
                     DataOperationsManager.OnDelete(value);
+                }
+                else
+                {
+                    return StatusCode(500, "Database did not delete");
                 }
             }
 

@@ -423,6 +423,10 @@ namespace PelnoRel.Controllers
             {
                 DataOperationsManager.OnDelete(priceTable);
             }
+            else
+            {
+                return this.StatusCode(500, "Database did not delete");
+            }
 
             return this.Ok();
         }
@@ -454,6 +458,10 @@ namespace PelnoRel.Controllers
             else if (this.priceTableProvider.Delete(priceTable))
             {
                 DataOperationsManager.OnDelete(priceTable);
+            }
+            else
+            {
+                return this.StatusCode(500, "Database did not delete");
             }
 
             return this.Ok();

@@ -283,6 +283,10 @@ namespace PelnoRel.Controllers
             {
                 DataOperationsManager.OnDelete(User);
             }
+            else
+            {
+                return this.StatusCode(500, "Database did not delete");
+            }
 
             return this.Ok();
         }
@@ -304,7 +308,20 @@ namespace PelnoRel.Controllers
                 return this.StatusCode(400, "Invalid User or Password");
             }
 
-            var authValueTuple = Encoding.UTF8.GetString(Convert.FromBase64String(authValue)).Split(":");
+            string[] authValueTuple;
+            try
+            {
+                authValueTuple = Encoding.UTF8.GetString(Convert.FromBase64String(authValue)).Split(":", 2);
+            }
+            catch (FormatException)
+            {
+                return this.StatusCode(400, "Invalid User or Password");
+            }
+
+            if (authValueTuple.Length < 2)
+            {
+                return this.StatusCode(400, "Invalid User or Password");
+            }
 
             UserBE foundUser = null;
 
@@ -321,7 +338,7 @@ namespace PelnoRel.Controllers
             }
             else if (string.IsNullOrWhiteSpace(foundUser.Password))
             {
-                return this.Ok(true);
+                return this.Ok(string.IsNullOrWhiteSpace(authValueTuple[1]));
             }
 
             return this.Ok(foundUser.Password.Equals(authValueTuple[1]));

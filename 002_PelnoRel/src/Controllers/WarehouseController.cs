@@ -220,6 +220,10 @@ namespace PelnoRel.Controllers
                 {
                     DataOperationsManager.OnDelete(removedWarehouse);
                 }
+                else
+                {
+                    return StatusCode(500, "Database did not delete");
+                }
             }
 
             return Ok();

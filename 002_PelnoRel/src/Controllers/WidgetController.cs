@@ -62,7 +62,7 @@ namespace PelnoRel.Controllers
             }
 
             ICloudWidget widget = null;
-            var item = await Task.Run<ICloudWidget>(() =>
+            var item = Task.Run<ICloudWidget>(() =>
             {
                 ICloudWidget w = provider.GetWidget(guid);
                 if (w != null)
@@ -89,7 +89,15 @@ namespace PelnoRel.Controllers
 
                 return w;
             });
-            widget = item;
+            try
+            {
+                widget = await item;
+            }
+            catch (Exception ex) when (ex is FormatException || ex is JsonException || ex is ArgumentException)
+            {
+                // withParameters is not base64 of a JSON object, or names a parameter twice.
+                return BadRequest();
+            }
 
             if (widget == null)
             {

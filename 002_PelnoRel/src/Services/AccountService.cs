@@ -21,13 +21,13 @@ namespace PelnoRel.Services
 
         /// <summary>
         /// A signed token for an active user of that name whose password matches (a blank stored password
-        /// lets anyone in), else null.
+        /// matches only a blank one), else null.
         /// </summary>
         public string Login(Login login)
         {
             UserBE user = new UserProvider().GetAllForLogin().FirstOrDefault(u => u.Name == login.Username);
 
-            if (user == null || (!string.IsNullOrWhiteSpace(user.Password) && user.Password != login.Password))
+            if (user == null || (string.IsNullOrWhiteSpace(user.Password) ? !string.IsNullOrWhiteSpace(login.Password) : user.Password != login.Password))
             {
                 return null;
             }
