@@ -99,7 +99,7 @@ namespace XDUpdaterClient
 
                             bool replaced = File.Exists(download.FilePath);
 
-                            if (File.Exists(download.FilePath))
+                            if (replaced)
                             {
                                 if (File.Exists(download.FilePath + ".bak"))
                                 {
