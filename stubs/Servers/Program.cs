@@ -1,5 +1,5 @@
 // Stand-in for two outside services that can't be had here, on http://127.0.0.1:5080 by default:
-// - the update service that 001_XDUpdaterClient asks (/api/...): it serves the files of the folder in the
+// - the update service that XDUpdaterClient asks (/api/...): it serves the files of the folder in the
 //   setting Updates, laid out as <app>/<version>/<file path>, with the SHA-256 of each as its checksum, from
 //   its own address and from one mirror address for each country code in the setting Mirrors;
 // - the B2B service that PelnoRel's XDB2BHttpClient signs in to: tokens for the accounts in the setting
