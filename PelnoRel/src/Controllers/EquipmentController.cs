@@ -22,12 +22,10 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            IEnumerable<Equipment> data = null;
-            var result = await Task.Run(() =>
+            IEnumerable<Equipment> data = await Task.Run(() =>
             {
                 return provider.GetAll();
             });
-            data = result;
 
             if (data != null)
                 return Ok(data);
@@ -45,12 +43,10 @@ namespace PelnoRel.Controllers
             if (id <= 0)
                 return BadRequest();
 
-            Equipment data = null;
-            var result = await Task.Run(() =>
+            Equipment data = await Task.Run(() =>
             {
                 return provider.Get(id);
             });
-            data = result;
 
             if (data == null)
                 return NotFound();
@@ -69,8 +65,7 @@ namespace PelnoRel.Controllers
 
             value.Id = provider.GetNextFreeId();
 
-            Equipment data = null;
-            var result = await Task.Run(() =>
+            Equipment data = await Task.Run(() =>
             {
                 if (provider.Save(value, true))
                 {
@@ -80,7 +75,6 @@ namespace PelnoRel.Controllers
 
                 return null;
             });
-            data = result;
 
             if (data != null)
                 return Ok(data);
@@ -98,8 +92,7 @@ namespace PelnoRel.Controllers
             if (value == null || value.Id != id)
                 return BadRequest();
 
-            Equipment data = null;
-            var result = await Task.Run(() =>
+            Equipment data = await Task.Run(() =>
             {
                 if (provider.Save(value, false))
                 {
@@ -109,7 +102,6 @@ namespace PelnoRel.Controllers
 
                 return null;
             });
-            data = result;
 
             if (data != null)
                 return Ok(data);
@@ -127,12 +119,10 @@ namespace PelnoRel.Controllers
             if (id <= 0)
                 return BadRequest();
 
-            Equipment data = null;
-            var result = await Task.Run(() =>
+            Equipment data = await Task.Run(() =>
             {
                 return provider.Get(id);
             });
-            data = result;
 
             if (data == null)
                 return NotFound();

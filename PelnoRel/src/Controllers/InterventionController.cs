@@ -35,14 +35,12 @@ namespace PelnoRel.Controllers
         public async Task<IActionResult> GetStatuses()
         {
             RalnoRa.Data.SimpleObjectProvider<InterventionStatus> statusProvider = new RalnoRa.Data.SimpleObjectProvider<InterventionStatus>();
-            List<string> statusList = new List<string>();
 
-            var result = await Task.Run(() =>
+            List<string> statusList = await Task.Run(() =>
             {
                 var statusClusterList = statusProvider.GetAll();
                 return statusClusterList.Select(x => x.Status).ToList();
             });
-            statusList = result;
 
             return Ok(statusList);
         }
@@ -52,14 +50,12 @@ namespace PelnoRel.Controllers
         public async Task<IActionResult> GetTypes()
         {
             RalnoRa.Data.SimpleObjectProvider<InterventionType> typeProvider = new RalnoRa.Data.SimpleObjectProvider<InterventionType>();
-            List<string> typesList = new List<string>();
 
-            var result = await Task.Run(() =>
+            List<string> typesList = await Task.Run(() =>
             {
                 var typesClusterList = typeProvider.GetAll();
                 return typesClusterList.Select(x => x.Description).ToList();
             });
-            typesList = result;
 
             return Ok(typesList);
         }
@@ -71,21 +67,16 @@ namespace PelnoRel.Controllers
         {
             if (userId != 0 && concluded == null && external == null)
             {
-                List<Intervention> interventionList = new List<Intervention>();
-
-                var result = await Task.Run(() =>
+                List<Intervention> interventionList = await Task.Run(() =>
                 {
                     return provider.GetAllForUser(userId);
                 });
-                interventionList = result;
 
                 return Ok(interventionList);
             }
             else if (userId != 0 || concluded != null || external != null)
             {
-                List<Intervention> interventionList = new List<Intervention>();
-
-                var result = await Task.Run(() =>
+                List<Intervention> interventionList = await Task.Run(() =>
                 {
                     InterventionSelectionCriteria criteria = new InterventionSelectionCriteria();
 
@@ -100,7 +91,6 @@ namespace PelnoRel.Controllers
 
                     return provider.GetFiltered(criteria);
                 });
-                interventionList = result;
 
                 return Ok(interventionList);
             }
@@ -113,12 +103,10 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(404)]
         public async Task<IActionResult> Get(string guid)
         {
-            Intervention intervention = null;
-            var result = await Task.Run(() =>
+            Intervention intervention = await Task.Run(() =>
             {
                 return provider.Get(guid);
             });
-            intervention = result;
 
             if (intervention == null)
                 return NotFound(guid);
@@ -136,7 +124,7 @@ namespace PelnoRel.Controllers
 
             try
             {
-                var data = await Task.Run(() =>
+                result = await Task.Run(() =>
                 {
                     if (provider.Save(value, true))
                     {
@@ -146,7 +134,6 @@ namespace PelnoRel.Controllers
 
                     return null;
                 });
-                result = data;
             }
             catch (Exception ex)
             {
@@ -172,7 +159,7 @@ namespace PelnoRel.Controllers
 
             try
             {
-                var result = await Task.Run(() =>
+                data = await Task.Run(() =>
                 {
                     Intervention intervention = provider.Get(interventionGuid);
                     var detailList = provider.GetDocumentDetails(new Intervention() { Guid = Guid.Parse(interventionGuid) });
@@ -193,7 +180,6 @@ namespace PelnoRel.Controllers
 
                     return provider.GetDocumentDetails(intervention);
                 });
-                data = result;
             }
             catch (Exception ex)
             {
@@ -275,24 +261,19 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> GetFile(Guid interventionGuid, Guid fileGuid)
         {
-            DigitalArchive file = null;
-            byte[] fileBinary = null;
-
             var manager = new DigitalArchiveManager();
 
-            var result = await Task.Run(() =>
+            DigitalArchive file = await Task.Run(() =>
             {
                 return manager.Get(fileGuid);
             });
-            file = result;
 
             if (file != null)
             {
-                var binaryResult = await Task.Run(() =>
+                byte[] fileBinary = await Task.Run(() =>
                  {
                      return manager.GetContentFor(fileGuid);
                  });
-                fileBinary = binaryResult;
 
                 if (fileBinary != null)
                 {
@@ -316,27 +297,22 @@ namespace PelnoRel.Controllers
         {
             var manager = new DigitalArchiveManager();
 
-            List<DigitalArchive> docs = null;
-            DigitalArchiveDirectory interventionDirectory = null;
-            Intervention intervention = null;
-
             if (interventionGuid.Equals(Guid.Empty))
             {
                 return BadRequest();
             }
 
-            var interventionResult = await Task.Run(() =>
+            Intervention intervention = await Task.Run(() =>
             {
                 return provider.Get(interventionGuid);
             });
-            intervention = interventionResult;
 
             if (intervention == null)
             {
                 return NotFound();
             }
 
-            var directoryResult = await Task.Run(() =>
+            DigitalArchiveDirectory interventionDirectory = await Task.Run(() =>
             {
                 var interventionIndexer = new DigitalArchiveIndexer
                 {
@@ -346,18 +322,16 @@ namespace PelnoRel.Controllers
 
                 return manager.GetSubFolderBelongingToGeneric<Intervention>(interventionIndexer.FriendlyName, interventionIndexer);
             });
-            interventionDirectory = directoryResult;
 
             if (interventionDirectory == null)
             {
                 return Ok(new List<DigitalArchive>());
             }
 
-            var docsResult = await Task.Run(() =>
+            List<DigitalArchive> docs = await Task.Run(() =>
              {
                  return manager.ListFilesInDirectory(interventionDirectory);
              });
-            docs = docsResult;
 
             if (docs == null)
             {
@@ -380,7 +354,7 @@ namespace PelnoRel.Controllers
             Intervention result = value;
             try
             {
-                var data = await Task.Run(() =>
+                result = await Task.Run(() =>
                 {
                     if (provider.Save(value, false))
                     {
@@ -390,7 +364,6 @@ namespace PelnoRel.Controllers
 
                     return null;
                 });
-                result = data;
             }
             catch (Exception ex)
             {
@@ -414,7 +387,7 @@ namespace PelnoRel.Controllers
 
             try
             {
-                var result = await Task.Run(() =>
+                data = await Task.Run(() =>
                 {
                     var row = provider.Get(guid);
 
@@ -431,7 +404,6 @@ namespace PelnoRel.Controllers
 
                     return null;
                 });
-                data = result;
             }
             catch (Exception ex)
             {

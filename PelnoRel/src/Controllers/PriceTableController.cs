@@ -54,17 +54,13 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            List<PriceTable> PriceTables = null;
-
-            var tasks = await Task.Run(() =>
+            List<PriceTable> PriceTables = await Task.Run(() =>
             {
                 var list = this.priceTableProvider.GetAll();
                 list.ForEach(x => x.Items = this.priceTableItemProvider.GetAllFromPriceTable(x.Id));
 
                 return list;
             });
-
-            PriceTables = tasks;
 
             if (PriceTables != null)
             {
@@ -92,9 +88,7 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 var entity = this.priceTableProvider.Get(id);
                 if (entity != null)
@@ -104,8 +98,6 @@ namespace PelnoRel.Controllers
 
                 return entity;
             });
-
-            priceTable = res;
 
             if (priceTable == null)
             {
@@ -127,9 +119,7 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> GetBySyncGuid(Guid syncGuid)
         {
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 var entity = this.priceTableProvider.Get(syncGuid);
                 if (entity != null)
@@ -139,8 +129,6 @@ namespace PelnoRel.Controllers
 
                 return entity;
             });
-
-            priceTable = res;
 
             if (priceTable == null)
             {
@@ -177,9 +165,7 @@ namespace PelnoRel.Controllers
                 value.Id = this.priceTableProvider.GetNextId();
             }
 
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 if (this.priceTableManager.Save(value, true))
                 {
@@ -190,7 +176,6 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            priceTable = res;
             if (priceTable != null)
             {    
                 return this.Ok(priceTable);
@@ -226,9 +211,7 @@ namespace PelnoRel.Controllers
                 value.Id = this.priceTableProvider.GetNextId();
             }
 
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 if (this.priceTableManager.Save(value, true))
                 {
@@ -241,7 +224,6 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            priceTable = res;
             if (priceTable != null)
             {    
                 return this.Ok(priceTable);
@@ -269,9 +251,7 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 if (this.priceTableManager.Save(value, false))
                 {
@@ -282,7 +262,6 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            priceTable = res;
             if (priceTable != null)
             {    
                 return this.Ok(priceTable);
@@ -314,9 +293,7 @@ namespace PelnoRel.Controllers
                 return this.NotFound();
             }
 
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 // Here, it replaces the value.Id property from the updated entity to the one with the sync guid from the database. 
                 // This is made because, the value.Id property is not passed in the client side.
@@ -330,7 +307,6 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            priceTable = res;
             if (priceTable != null)
             {    
                 return this.Ok(priceTable);
@@ -362,9 +338,7 @@ namespace PelnoRel.Controllers
                 return this.NotFound();
             }
 
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 // Here, it replaces the value.Id property from the updated entity to the one with the sync guid from the database. 
                 // This is made because, the value.Id property is not passed in the client side.
@@ -380,7 +354,6 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            priceTable = res;
             if (priceTable != null)
             {    
                 return this.Ok(priceTable);
@@ -407,14 +380,11 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 return this.priceTableProvider.Get(id);
             });
 
-            priceTable = res;
             if (priceTable == null)
             {
                 return this.NotFound();
@@ -443,14 +413,11 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> DeleteBySyncGuid(Guid syncGuid)
         {
-            PriceTable priceTable = null;
-
-            var res = await Task.Run(() =>
+            PriceTable priceTable = await Task.Run(() =>
             {
                 return this.priceTableProvider.Get(syncGuid);
             });
 
-            priceTable = res;
             if (priceTable == null)
             {
                 return this.NotFound();

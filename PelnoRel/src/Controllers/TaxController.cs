@@ -38,14 +38,10 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            List<XConfigTaxesBE> Taxes = null;
-
-            var tasks = await Task.Run(() =>
+            List<XConfigTaxesBE> Taxes = await Task.Run(() =>
             {
                 return this._provider.GetAll();
             });
-
-            Taxes = tasks;
 
             if (Taxes != null)
             {

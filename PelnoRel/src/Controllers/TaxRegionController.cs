@@ -37,14 +37,10 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            IEnumerable<XConfigRegionBE> TaxRegions = null;
-
-            var tasks = await Task.Run(() =>
+            IEnumerable<XConfigRegionBE> TaxRegions = await Task.Run(() =>
             {
                 return this.provider.GetAll();
             });
-
-            TaxRegions = tasks;
 
             if (TaxRegions != null)
             {

@@ -41,14 +41,10 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            IEnumerable<UserBE> Users = null;
-
-            var tasks = await Task.Run(() =>
+            IEnumerable<UserBE> Users = await Task.Run(() =>
             {
                 return this.provider.GetAll();
             });
-
-            Users = tasks;
 
             if (Users != null)
             {
@@ -67,14 +63,10 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> GetActiveUsers()
         {
-            IEnumerable<UserBE> Users = null;
-
-            var tasks = await Task.Run(() =>
+            IEnumerable<UserBE> Users = await Task.Run(() =>
             {
                 return this.provider.GetAllForLogin();
             });
-
-            Users = tasks;
 
             if (Users != null)
             {
@@ -101,14 +93,10 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            UserBE User = null;
-
-            var res = await Task.Run(() =>
+            UserBE User = await Task.Run(() =>
             {
                 return this.provider.Get(id);
             });
-
-            User = res;
 
             if (User == null)
             {
@@ -136,28 +124,20 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            UserBE entity = null;
-
-            var res = await Task.Run(() =>
+            UserBE entity = await Task.Run(() =>
             {
                 return this.provider.Get(id);
             });
-
-            entity = res;
 
             if (entity == null)
             {
                 return this.NotFound();
             }
 
-            System.IO.MemoryStream ms = null;
-
-            var res2 = await Task.Run(() =>
+            System.IO.MemoryStream ms = await Task.Run(() =>
             {
                 return PictureResourceManager.GetImageStream(entity.PictureId);
             });
-
-            ms = res2;
 
             if (ms == null || ms.Length <= 0)
             {
@@ -185,9 +165,8 @@ namespace PelnoRel.Controllers
             }
 
             value.Id = this.provider.GetNextFreeUserIdInt();
-            UserBE User = null;
 
-            var res = await Task.Run(() =>
+            UserBE User = await Task.Run(() =>
             {
                 if (this.provider.Save(value, true))
                 {
@@ -197,8 +176,6 @@ namespace PelnoRel.Controllers
 
                 return null;
             });
-
-            User = res;
 
             if (User != null)
             {    
@@ -226,9 +203,7 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            UserBE User = null;
-
-            var res = await Task.Run(() =>
+            UserBE User = await Task.Run(() =>
             {
                 if (this.provider.Save(value, false))
                 {
@@ -238,8 +213,6 @@ namespace PelnoRel.Controllers
 
                 return null;
             });
-
-            User = res;
 
             if (User != null)
             {    
@@ -266,14 +239,10 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            UserBE User = null;
-
-            var res = await Task.Run(() =>
+            UserBE User = await Task.Run(() =>
             {
                 return this.provider.Get(id);
             });
-
-            User = res;
 
             if (User == null)
             {
@@ -323,14 +292,10 @@ namespace PelnoRel.Controllers
                 return this.StatusCode(400, "Invalid User or Password");
             }
 
-            UserBE foundUser = null;
-
-            var tasks = await Task.Run(() =>
+            UserBE foundUser = await Task.Run(() =>
             {
                 return this.provider.Get(authValueTuple[0]);
             });
-
-            foundUser = tasks;
 
             if (foundUser == null)
             {

@@ -42,9 +42,7 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            IEnumerable<WarehouseBE> items = null;
-            var allWarehouses = await Task.Run<List<WarehouseBE>>(() => provider.GetAll());
-            items = allWarehouses;
+            IEnumerable<WarehouseBE> items = await Task.Run(() => provider.GetAll());
 
             if (items != null)
             {
@@ -77,9 +75,7 @@ namespace PelnoRel.Controllers
                 return BadRequest();
             }
 
-            WarehouseBE WarehouseBE = null;
-            var item = await Task.Run<WarehouseBE>(() => provider.Get(id));
-            WarehouseBE = item;
+            WarehouseBE WarehouseBE = await Task.Run(() => provider.Get(id));
 
             if (WarehouseBE == null)
             {
@@ -115,8 +111,7 @@ namespace PelnoRel.Controllers
             }
 
             value.Id = provider.GetNextSugestedId();
-            WarehouseBE WarehouseBE = null;
-            var item = await Task.Run<WarehouseBE>(() =>
+            WarehouseBE WarehouseBE = await Task.Run(() =>
             {
                 if (provider.Save(value, true))
                 {
@@ -125,7 +120,6 @@ namespace PelnoRel.Controllers
                 }
                 return null;
             });
-            WarehouseBE = item;
 
             if (WarehouseBE != null)
             {
@@ -160,8 +154,7 @@ namespace PelnoRel.Controllers
                 return BadRequest();
             }
 
-            WarehouseBE WarehouseBE = null;
-            var item = await Task.Run(() =>
+            WarehouseBE WarehouseBE = await Task.Run(() =>
             {
                 if (provider.Save(value, false))
                 {
@@ -170,7 +163,6 @@ namespace PelnoRel.Controllers
                 }
                 return null;
             });
-            WarehouseBE = item;
 
             if (WarehouseBE != null)
             {                
@@ -204,9 +196,7 @@ namespace PelnoRel.Controllers
                 return BadRequest();
             }
 
-            WarehouseBE WarehouseBE = null;
-            var item = await Task.Run(() => provider.Get(id));
-            WarehouseBE = item;
+            WarehouseBE WarehouseBE = await Task.Run(() => provider.Get(id));
 
             var removedWarehouse = WarehouseBE;
 
