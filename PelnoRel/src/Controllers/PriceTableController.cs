@@ -54,7 +54,7 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            List<PriceTable> PriceTables = await Task.Run(() =>
+            List<PriceTable> priceTables = await Task.Run(() =>
             {
                 var list = this.priceTableProvider.GetAll();
                 list.ForEach(x => x.Items = this.priceTableItemProvider.GetAllFromPriceTable(x.Id));
@@ -62,9 +62,9 @@ namespace PelnoRel.Controllers
                 return list;
             });
 
-            if (PriceTables != null)
+            if (priceTables != null)
             {
-                return this.Ok(PriceTables);
+                return this.Ok(priceTables);
             }
 
             return this.StatusCode(500, "Database returned null");

@@ -38,14 +38,14 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            List<XConfigTaxesBE> Taxes = await Task.Run(() =>
+            List<XConfigTaxesBE> taxes = await Task.Run(() =>
             {
                 return this._provider.GetAll();
             });
 
-            if (Taxes != null)
+            if (taxes != null)
             {
-                return this.Ok(Taxes);
+                return this.Ok(taxes);
             }
 
             return this.StatusCode(500, "Database returned null");

@@ -37,14 +37,14 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            IEnumerable<XConfigRegionBE> TaxRegions = await Task.Run(() =>
+            IEnumerable<XConfigRegionBE> taxRegions = await Task.Run(() =>
             {
                 return this.provider.GetAll();
             });
 
-            if (TaxRegions != null)
+            if (taxRegions != null)
             {
-                return this.Ok(TaxRegions);
+                return this.Ok(taxRegions);
             }
 
             return this.StatusCode(500, "Database returned null");

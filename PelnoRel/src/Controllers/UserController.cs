@@ -41,14 +41,14 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> Get()
         {
-            IEnumerable<UserBE> Users = await Task.Run(() =>
+            IEnumerable<UserBE> users = await Task.Run(() =>
             {
                 return this.provider.GetAll();
             });
 
-            if (Users != null)
+            if (users != null)
             {
-                return this.Ok(Users);
+                return this.Ok(users);
             }
 
             return this.StatusCode(500, "Database returned null");
@@ -63,14 +63,14 @@ namespace PelnoRel.Controllers
         [ProducesResponseType(500)]
         public async Task<IActionResult> GetActiveUsers()
         {
-            IEnumerable<UserBE> Users = await Task.Run(() =>
+            IEnumerable<UserBE> users = await Task.Run(() =>
             {
                 return this.provider.GetAllForLogin();
             });
 
-            if (Users != null)
+            if (users != null)
             {
-                return this.Ok(Users);
+                return this.Ok(users);
             }
 
             return this.StatusCode(500, "Database returned null");
@@ -93,17 +93,17 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            UserBE User = await Task.Run(() =>
+            UserBE user = await Task.Run(() =>
             {
                 return this.provider.Get(id);
             });
 
-            if (User == null)
+            if (user == null)
             {
                 return this.NotFound();
             }
 
-            return this.Ok(User);
+            return this.Ok(user);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace PelnoRel.Controllers
 
             value.Id = this.provider.GetNextFreeUserIdInt();
 
-            UserBE User = await Task.Run(() =>
+            UserBE user = await Task.Run(() =>
             {
                 if (this.provider.Save(value, true))
                 {
@@ -177,9 +177,9 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            if (User != null)
+            if (user != null)
             {    
-                return this.Ok(User);
+                return this.Ok(user);
             }
 
             return this.StatusCode(500, "Database returned null");
@@ -203,7 +203,7 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            UserBE User = await Task.Run(() =>
+            UserBE user = await Task.Run(() =>
             {
                 if (this.provider.Save(value, false))
                 {
@@ -214,9 +214,9 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            if (User != null)
+            if (user != null)
             {    
-                return this.Ok(User);
+                return this.Ok(user);
             }
 
             return this.StatusCode(500, "Database returned null");
@@ -239,18 +239,18 @@ namespace PelnoRel.Controllers
                 return this.BadRequest();
             }
 
-            UserBE User = await Task.Run(() =>
+            UserBE user = await Task.Run(() =>
             {
                 return this.provider.Get(id);
             });
 
-            if (User == null)
+            if (user == null)
             {
                 return this.NotFound();
             }
-            else if (this.provider.Delete(User))
+            else if (this.provider.Delete(user))
             {
-                DataOperationsManager.OnDelete(User);
+                DataOperationsManager.OnDelete(user);
             }
             else
             {

@@ -75,14 +75,14 @@ namespace PelnoRel.Controllers
                 return BadRequest();
             }
 
-            WarehouseBE WarehouseBE = await Task.Run(() => provider.Get(id));
+            WarehouseBE warehouse = await Task.Run(() => provider.Get(id));
 
-            if (WarehouseBE == null)
+            if (warehouse == null)
             {
                 return NotFound();
             }
 
-            return Ok(WarehouseBE);
+            return Ok(warehouse);
         }
 
 		/// <summary>
@@ -111,7 +111,7 @@ namespace PelnoRel.Controllers
             }
 
             value.Id = provider.GetNextSugestedId();
-            WarehouseBE WarehouseBE = await Task.Run(() =>
+            WarehouseBE warehouse = await Task.Run(() =>
             {
                 if (provider.Save(value, true))
                 {
@@ -121,9 +121,9 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            if (WarehouseBE != null)
+            if (warehouse != null)
             {
-                return Ok(WarehouseBE);
+                return Ok(warehouse);
             }
             return StatusCode(StatusCodes.Status500InternalServerError, "Database returned null");
         }
@@ -154,7 +154,7 @@ namespace PelnoRel.Controllers
                 return BadRequest();
             }
 
-            WarehouseBE WarehouseBE = await Task.Run(() =>
+            WarehouseBE warehouse = await Task.Run(() =>
             {
                 if (provider.Save(value, false))
                 {
@@ -164,9 +164,9 @@ namespace PelnoRel.Controllers
                 return null;
             });
 
-            if (WarehouseBE != null)
+            if (warehouse != null)
             {                
-                return Ok(WarehouseBE);
+                return Ok(warehouse);
             }
             return StatusCode(StatusCodes.Status500InternalServerError, "Database returned null");
         }
@@ -196,19 +196,17 @@ namespace PelnoRel.Controllers
                 return BadRequest();
             }
 
-            WarehouseBE WarehouseBE = await Task.Run(() => provider.Get(id));
+            WarehouseBE warehouse = await Task.Run(() => provider.Get(id));
 
-            var removedWarehouse = WarehouseBE;
-
-            if (WarehouseBE == null)
+            if (warehouse == null)
             {
                 return NotFound();
             }
             else 
             {
-                if (provider.Delete(WarehouseBE))
+                if (provider.Delete(warehouse))
                 {
-                    DataOperationsManager.OnDelete(removedWarehouse);
+                    DataOperationsManager.OnDelete(warehouse);
                 }
                 else
                 {
