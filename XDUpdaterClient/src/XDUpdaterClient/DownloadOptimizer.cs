@@ -8,12 +8,10 @@ namespace XDUpdaterClient
     {
         public static List<Download> Optimize(List<Download> downloadList)
         {
-            downloadList = downloadList.OrderByDescending(download => download.Version)
+            return downloadList.OrderByDescending(download => download.Version)
                 .GroupBy(download => download.FilePath)
-                .Select(download => download.First())
+                .Select(group => group.First())
                 .OrderBy(download => download.Version).ToList();
-
-            return downloadList;
         }
     }
 }

@@ -121,7 +121,7 @@ namespace XDUpdaterClient
 
                             WebClient client = new WebClient();
                             client.DownloadProgressChanged += WebClient_DownloadProgressChanged;
-                            client.DownloadFileCompleted += new AsyncCompletedEventHandler(HandleDownloadComplete);
+                            client.DownloadFileCompleted += HandleDownloadComplete;
                             lock (syncObject)
                             {
                                 Console.Write("Downloading {0}   0%", download.FilePath);
@@ -181,11 +181,11 @@ namespace XDUpdaterClient
             {
                 if (LastPercent != e.ProgressPercentage)
                 {
-                    var lenghtOfPercentage = (e.ProgressPercentage > 0 ? e.ProgressPercentage : 1).ToString().Length;
+                    var lengthOfPercentage = (e.ProgressPercentage > 0 ? e.ProgressPercentage : 1).ToString().Length;
 
-                    if (Console.CursorLeft > lenghtOfPercentage)
+                    if (Console.CursorLeft > lengthOfPercentage)
                     {
-                        Console.SetCursorPosition(Console.CursorLeft - lenghtOfPercentage - 1, Console.CursorTop);
+                        Console.SetCursorPosition(Console.CursorLeft - lengthOfPercentage - 1, Console.CursorTop);
                     }
                     else
                     {

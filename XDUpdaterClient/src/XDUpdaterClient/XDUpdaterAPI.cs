@@ -12,9 +12,9 @@ namespace XDUpdaterClient
         private static readonly string BASE_URL = Environment.GetEnvironmentVariable("XDUPDATER_API_URL") ?? "https://service.example/api";
         private static HttpClient client = new HttpClient();
 
-        public static async Task<List<Download>> GetFileList(int app, int localVersion, int serverversion)
+        public static async Task<List<Download>> GetFileList(int app, int localVersion, int serverVersion)
         {
-            string url = string.Format("{0}/Update/?app={1}&installedVersion={2}&upgradeVersion={3}", BASE_URL, app, localVersion, serverversion);
+            string url = string.Format("{0}/Update/?app={1}&installedVersion={2}&upgradeVersion={3}", BASE_URL, app, localVersion, serverVersion);
             List<Download> downloadList = null;
             var response = await client.GetAsync(url);
 
