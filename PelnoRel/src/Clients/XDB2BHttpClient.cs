@@ -38,14 +38,14 @@ namespace PelnoRel.Clients
                     // The token comes back as a JSON string, so its surrounding quotes are
                     // stripped before it goes into the header.
                     token = token.Trim('"');
-                    string sBlock = String.Format("business/shared/dest/{0}", XDLicence.ClientVat);
+                    string sharedConfigsPath = String.Format("business/shared/dest/{0}", XDLicence.ClientVat);
                     // This header is set on the client itself, so later requests through this
                     // client also carry it.
                     _client.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
-                    var sBlockResponse = await _client.GetAsync(sBlock);
-                    if (sBlockResponse.IsSuccessStatusCode)
+                    var sharedConfigsResponse = await _client.GetAsync(sharedConfigsPath);
+                    if (sharedConfigsResponse.IsSuccessStatusCode)
                     {
-                        string result = await sBlockResponse.Content.ReadAsStringAsync();
+                        string result = await sharedConfigsResponse.Content.ReadAsStringAsync();
                         currentSharedConfigs = JsonConvert.DeserializeObject<List<SharedConfig>>(result);
                     }
                 }

@@ -62,7 +62,7 @@ namespace PelnoRel.Controllers
             }
 
             ICloudWidget widget = null;
-            var item = Task.Run<ICloudWidget>(() =>
+            var widgetTask = Task.Run(() =>
             {
                 ICloudWidget w = provider.GetWidget(guid);
                 if (w != null)
@@ -91,7 +91,7 @@ namespace PelnoRel.Controllers
             });
             try
             {
-                widget = await item;
+                widget = await widgetTask;
             }
             catch (Exception ex) when (ex is FormatException || ex is JsonException || ex is ArgumentException)
             {
